@@ -74,6 +74,13 @@ namespace TalveRa.CMConfigure
             txtUserName.Enabled = !chkTrusted.Checked;
             txtPassword.Enabled = !chkTrusted.Checked;
         }
+        /// <summary>
+        /// Saves the values that OK took where PSGlobals.LoadDsn reads them.
+        /// </summary>
+        protected void SaveDsn(string companyletter, string sourceName, string provider, string autoTranslate)
+        {
+            PSGlobals.SaveDsn(companyletter, sourceName, m_strServer, m_strFailOver, m_strDatabase, m_strUID, m_strPwd, m_blnTrusted, provider, autoTranslate);
+        }
         private void dlgSetDSN_Load(object sender, EventArgs e)
         {
             this.BringToFront();

@@ -523,19 +523,9 @@ namespace TalveRa.CMConfigure.Classes
                 dsn = Crypto.StringDecrypt(dsn);
                 DecodeDsn(dsn, out server, out failOver, out database, out uid, out pwd, out trusted, out provider, out autoTranslate);
 
-                node = appSettings.NewConnection(sourceName);
-                appSettings.AddAttribute(node, "Data_Source", server);
-                appSettings.AddAttribute(node, "Failover_Partner", failOver);
-                appSettings.AddAttribute(node, "Database", database);
-                appSettings.AddAttribute(node, "UserID", uid);
-                appSettings.AddAttribute(node, "Password", Crypto.StringEncrypt(pwd));
-                appSettings.AddAttribute(node, "Integrated_Security", trusted ? "SSPI" : "");
-                appSettings.AddAttribute(node, "Provider", provider);
-                appSettings.AddAttribute(node, "Auto_Translate", autoTranslate);
-                appSettings.SetConnection(companyletter, node);
                 // The settings are saved right after the copy, so the registry is read only until
                 // the first successful load.
-                appSettings.SaveSettings();
+                SaveDsn(companyletter, sourceName, server, failOver, database, uid, pwd, trusted, provider, autoTranslate);
             }
             else
             {
@@ -562,6 +552,41 @@ namespace TalveRa.CMConfigure.Classes
             dsn = BuildDsn(server, failOver, database, uid, pwd, trusted, provider, autoTranslate);
         }
 
+        /// <summary>
+        /// Saves a connection where LoadDsn reads it: a Connection with the eight attributes, the
+        /// password encrypted, under the company letter ("@" for the system). An empty provider is
+        /// filled from getDefaultProvider.
+        /// </summary>
+        public static void SaveDsn(string companyletter, string sourceName, string server, string failOver, string database, string uid, string pwd, bool trusted, string provider, string autoTranslate)
+        {
+            XmlNode node = appSettings.NewConnection(sourceName);
+            appSettings.AddAttribute(node, "Data_Source", server);
+            appSettings.AddAttribute(node, "Failover_Partner", failOver);
+            appSettings.AddAttribute(node, "Database", database);
+            appSettings.AddAttribute(node, "UserID", uid);
+            appSettings.AddAttribute(node, "Password", Crypto.StringEncrypt(pwd));
+            appSettings.AddAttribute(node, "Integrated_Security", trusted ? "SSPI" : "");
+            appSettings.AddAttribute(node, "Provider", string.IsNullOrEmpty(provider) ? getDefaultProvider() : provider);
+            appSettings.AddAttribute(node, "Auto_Translate", autoTranslate);
+            appSettings.SetConnection(companyletter, node);
+            appSettings.SaveSettings();
+        }
+
+        /// <summary>
+        /// Saves a folder where LoadPath reads it, with each flag given as "Y" or "".
+        /// </summary>
+        public static void SavePath(string companyletter, string SourceName, string folder, params (string name, bool value)[] flags)
+        {
+            XmlNode node = appSettings.NewConnection(SourceName);
+            appSettings.AddAttribute(node, "Folder_Path", folder);
+            foreach (var flag in flags)
+            {
+                appSettings.AddAttribute(node, flag.name, flag.value ? "Y" : "");
+            }
+            appSettings.SetConnection(companyletter, node);
+            appSettings.SaveSettings();
+        }
+
         public static string LoadPath(string companyletter, string SourceName, string RegistryName)
         {
             XmlNode node;
@@ -575,10 +600,7 @@ namespace TalveRa.CMConfigure.Classes
                 // Whatever the registry holds, including "", is copied into the XML, so this
                 // lookup runs only once per company.
                 folder = ReadRegistryString("Data Sources\\\\" + RegistryName + " " + companyletter, RG_DS_LOCALPATH);
-                node = appSettings.NewConnection(SourceName);
-                appSettings.AddAttribute(node, "Folder_Path", folder);
-                appSettings.SetConnection(companyletter, node);
-                appSettings.SaveSettings();
+                SavePath(companyletter, SourceName, folder);
             }
             else
             {
@@ -774,17 +796,17 @@ namespace TalveRa.CMConfigure.Classes
                                     // Logic to select local_type for specific connections
                                     // aim is to have connections created for later releases from configure.
       
-                                    string localType = node2.Attributes?["Local_Type"].Value;
+                                    string localType = node2.Attributes?["Local_Type"]?.Value;
                                     // Entries without Local_Type are classed by their attributes:
                                     // a folder path gives type "14", a data source gives "0".
                                     // Anything else has no type and is skipped by the switch.
                                     if (localType == null)
                                     {
-                                        if (node2.Attributes?["Folder_Path"].Value != null)
+                                        if (node2.Attributes?["Folder_Path"]?.Value != null)
                                         {
                                             localType = "14";
                                         }
-                                        else if (node2.Attributes?["Data_Source"].Value != null)
+                                        else if (node2.Attributes?["Data_Source"]?.Value != null)
                                         {
                                             localType = "0";
                                         }
@@ -852,7 +874,7 @@ namespace TalveRa.CMConfigure.Classes
                                         case "14":
                                         case "15":
                                         case "17":
-                                            var folderpath = node2.Attributes?["Folder_Path"].Value;
+                                            var folderpath = node2.Attributes?["Folder_Path"]?.Value;
                                             theKey = theApp.OpenSubKey(databaseName, true) ?? theApp.CreateSubKey(databaseName, true);
                                             if (theKey != null)
                                             {
