@@ -45,6 +45,8 @@ namespace TalveRa.CMConfigure
                         Console.WriteLine("");
                         Console.WriteLine("Command line options:");
                         Console.WriteLine("/D:x         Select Company letter x");
+                        Console.WriteLine("/S:file      Save the registry's Data Sources to the settings file");
+                        Console.WriteLine("/L:file      Load the settings file into the registry");
 
                         Application.Exit();
                         return;

@@ -925,7 +925,9 @@ namespace TalveRa.CMConfigure.Classes
 
             if ((companykeys.Length > 1) && companykeys[companykeys.Length - 1].Length < 3)
             {
-                company = companykeys[companykeys.Length - 1];
+                // Mono's registry gives key names back in lower case, so the letter is upper-cased
+                // to match the company letters that the settings use.
+                company = companykeys[companykeys.Length - 1].ToUpper();
                 companykeys = companykeys.Take(companykeys.Length - 1).ToArray();
                 // The remaining words are joined again with single spaces. Runs of spaces in the
                 // key name become single spaces.
