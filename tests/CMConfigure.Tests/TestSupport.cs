@@ -109,10 +109,10 @@ namespace CMConfigure.Tests
         }
 
         /// <summary>
-        /// Runs Program.Main in this process. The handler is called whenever the message loop of a
-        /// window is idle, with the newest open form.
+        /// Runs the action, calling onIdle with the newest open form whenever a window's message
+        /// loop is idle, as a user would see it.
         /// </summary>
-        public static void RunMain(string[] args, Action<Form> onIdle)
+        public static void OnIdle(Action run, Action<Form> onIdle)
         {
             EventHandler idle = (sender, e) =>
             {
@@ -122,15 +122,39 @@ namespace CMConfigure.Tests
             Application.Idle += idle;
             try
             {
-                typeof(frmMain).Assembly.GetType("TalveRa.CMConfigure.Program")
-                    .GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic)
-                    .Invoke(null, new object[] { args });
+                run();
             }
             finally
             {
                 Application.Idle -= idle;
-                Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
             }
+        }
+
+        /// <summary>
+        /// Runs Program.Main in this process, on a thread of its own as its Application.Exit ends
+        /// that thread's message loops, with a fresh company letter.
+        /// </summary>
+        public static void RunMain(string[] args, Action<Form> onIdle)
+        {
+            PSGlobals.CompanyLetter = null;
+            MethodInfo main = typeof(frmMain).Assembly.GetType("TalveRa.CMConfigure.Program").GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic);
+            Exception failure = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    OnIdle(() => main.Invoke(null, new object[] { args }), onIdle);
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            if (failure != null)
+                throw failure;
         }
 
         /// <summary>
@@ -139,7 +163,7 @@ namespace CMConfigure.Tests
         /// </summary>
         public static string RunProgram(string home, string arguments)
         {
-            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + typeof(frmMain).Assembly.Location + "\" " + arguments)
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CMConfigure.exe") + "\" " + arguments)
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
