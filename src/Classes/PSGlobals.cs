@@ -865,6 +865,8 @@ namespace TalveRa.CMConfigure.Classes
                                                 theKey.SetValue(RG_DS_USERID, Crypto.StringEncrypt(userId));
                                                 theKey.SetValue(RG_DS_PASSWORD, ds_password, RegistryValueKind.Binary);
                                                 theKey.SetValue(RG_DS_CONNECTSTRING, ds_connectstring, RegistryValueKind.Binary);
+                                                // Closing writes the key out, so a following read sees it.
+                                                theKey.Close();
                                             }
 
                                             #endregion
@@ -893,6 +895,8 @@ namespace TalveRa.CMConfigure.Classes
                                                 theKey.SetValue(RG_DS_USERID, "");
                                                 theKey.SetValue(RG_DS_PASSWORD, ds_password, RegistryValueKind.Binary);
                                                 theKey.SetValue(RG_DS_CONNECTSTRING, ds_connectstring, RegistryValueKind.Binary);
+                                                // Closing writes the key out, so a following read sees it.
+                                                theKey.Close();
                                             }
                                             break;
                                     }
