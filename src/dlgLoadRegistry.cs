@@ -1,21 +1,20 @@
 using System;
 namespace TalveRa.CMConfigure
 {
-	public partial class dlgLoadRegistry
+	/// <summary>
+	/// The other half of dlgSaveRegistry: the same path box, "..." button, OK and Cancel, but it
+	/// picks an existing file and loads it into the registry.
+	/// </summary>
+	public partial class dlgLoadRegistry : dlgSaveRegistry
 	{
 		public dlgLoadRegistry()
 		{
 			InitializeComponent();
 		}
-		private void Cancel_Button_Click(object sender, EventArgs e)
-		{
-			DialogResult = System.Windows.Forms.DialogResult.Cancel;
-			Close();
-		}
 		/// <summary>
 		/// Opens the file as the settings and writes its connections into the registry, as /L does.
 		/// </summary>
-		private void OK_Button_Click(object sender, EventArgs e)
+		protected override void OK_Button_Click(object sender, EventArgs e)
 		{
 			Classes.PSGlobals.appSettings = new Classes.AppSettings(txtFileToLoad.Text);
 			Classes.PSGlobals.LoadRegistryFromFile();
@@ -23,7 +22,7 @@ namespace TalveRa.CMConfigure
 			Close();
 		}
 
-		private void button1_Click(object sender, EventArgs e)
+		protected override void button1_Click(object sender, EventArgs e)
 		{
 			if (openXMLFile.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{

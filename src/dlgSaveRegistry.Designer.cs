@@ -12,7 +12,7 @@ namespace TalveRa.CMConfigure
 			DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			Close();
 		}
-		private void OK_Button_Click(object sender, EventArgs e)
+		protected virtual void OK_Button_Click(object sender, EventArgs e)
 		{
 			Classes.PSGlobals.appSettings = new Classes.AppSettings(txtFileToLoad.Text);
 			Classes.PSGlobals.SaveRegistryToFile();
@@ -20,7 +20,7 @@ namespace TalveRa.CMConfigure
 			Close();
 		}
 
-		private void button1_Click(object sender, EventArgs e)
+		protected virtual void button1_Click(object sender, EventArgs e)
 		{
 			if (saveXMLFile.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
