@@ -83,8 +83,9 @@ class Reader:
         if kind in (0xE7, 0xEF, 0xA7, 0xAF):  # NVARCHAR, NCHAR, VARCHAR, CHAR
             maxlen = self.unpack("H")
             self.take(5)
-            raw = self.plp() if maxlen == 0xFFFF else None
-            if maxlen != 0xFFFF:
+            if maxlen == 0xFFFF:
+                raw = self.plp()
+            else:
                 size = self.unpack("H")
                 raw = None if size == 0xFFFF else self.take(size)
             if raw is None:
