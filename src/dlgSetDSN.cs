@@ -9,7 +9,8 @@ namespace TalveRa.CMConfigure
 {
     /// <summary>
     /// OK and Cancel hide the form instead of closing it, so the caller reads the public fields
-    /// afterwards and m_blnCancelled tells which button ended it.
+    /// afterwards and m_blnCancelled tells which button ended it. They set DialogResult as well,
+    /// which under Mono is what enables the owner again after ShowDialog.
     /// </summary>
     public class dlgSetDSN : Form
     {
@@ -63,11 +64,13 @@ namespace TalveRa.CMConfigure
             m_blnTrusted = chkTrusted.Checked;
             m_blnCancelled = false;
             this.Hide();
+            DialogResult = DialogResult.OK;
         }
         public void cmdCancel_Click(object sender, System.EventArgs e)
         {
             m_blnCancelled = true;
             this.Hide();
+            DialogResult = DialogResult.Cancel;
         }
         public void chkTrusted_CheckedChanged(object sender, System.EventArgs e)
         {

@@ -59,6 +59,24 @@ namespace CMConfigure.Tests
         }
 
         [Fact]
+        public void MainWindowIsUsableAgainAfterAConnectionDialog()
+        {
+            TestSupport.NewSettings();
+            PSGlobals.CompanyLetter = "A";
+            frmMain main = new frmMain();
+            main.Show();
+
+            TestSupport.OnIdle(() => main.SetupCompanyConnectionToolStripMenuItem_Click(main, EventArgs.Empty), form =>
+            {
+                if (form is dlgCompanyDSN dialog && dialog.Visible)
+                    dialog.cmdOK.PerformClick();
+            });
+
+            Assert.True(main.Enabled);
+            main.Close();
+        }
+
+        [Fact]
         public void CancelLeavesTheSettingsAsTheyWere()
         {
             string file = TestSupport.NewSettings();
