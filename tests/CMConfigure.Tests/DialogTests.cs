@@ -190,6 +190,24 @@ namespace CMConfigure.Tests
         }
 
         [Fact]
+        public void AboutShowsTheVersionAndCopyright()
+        {
+            string about = null;
+
+            TestSupport.OnIdle(() => new frmMain().AboutToolStripMenuItem_Click(null, EventArgs.Empty), form =>
+            {
+                if (form is dlgAbout dialog && about == null)
+                {
+                    about = dialog.lblAbout.Text;
+                    dialog.OK_Button.PerformClick();
+                }
+            });
+
+            Assert.Contains("v" + typeof(frmMain).Assembly.GetName().Version, about);
+            Assert.Contains("Copyright (c) Northwind Software Ltd 2011-" + DateTime.Today.Year, about);
+        }
+
+        [Fact]
         public void LoadRegistryAndSaveRegistryCopyTheSettings()
         {
             string file = TestSupport.NewSettings("<CMLoad><CMCompany Company=\"R\">" +
