@@ -4,15 +4,18 @@ TLS, login, SQL batches and RPC sp_executesql with parameters) and runs each sta
 one file per database name (Initial Catalog) in the data folder. Any user and password log in.
 Every result column goes back as NVARCHAR.
 
-    python3 tds_server.py [--port 1433] [--data FOLDER] [--init SCHEMA.sql]
+    python3 tds_server.py [--port 1433] [--data FOLDER] [--init SCHEMA.sql] [--stop-on-eof]
 
---init runs the schema file on each database file when it is first made.
+--init runs the schema file on each database file when it is first made. --stop-on-eof ends the
+server when its standard input closes, as it does when the process that started it ends.
 """
 import argparse
 import os
 import socketserver
 import sqlite3
 import struct
+import sys
+import threading
 
 COLLATION = bytes([0x09, 0x04, 0xD0, 0x00, 0x34])
 PACKET = 4096
@@ -238,11 +241,14 @@ def main():
     parser.add_argument("--port", type=int, default=1433)
     parser.add_argument("--data", default="data")
     parser.add_argument("--init", help="schema file run on each new database")
+    parser.add_argument("--stop-on-eof", action="store_true", help="stop when standard input closes")
     args = parser.parse_args()
     os.makedirs(args.data, exist_ok=True)
     server = Server(("127.0.0.1", args.port), Session)
     server.data, server.init = args.data, args.init
     print("tds_server listening on 127.0.0.1:%d, data in %s" % (args.port, args.data), flush=True)
+    if args.stop_on_eof:
+        threading.Thread(target=lambda: (sys.stdin.read(), server.shutdown()), daemon=True).start()
     server.serve_forever()
 
 

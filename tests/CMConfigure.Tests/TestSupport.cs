@@ -22,6 +22,9 @@ namespace CMConfigure.Tests
     {
         public static readonly string Root = FindRoot();
         public static readonly int SqlPort = StartSqlServer();
+        // Held for the whole run: the stand-in ends when its standard input closes, which happens
+        // however the test host ends.
+        private static Process sqlServer;
 
         private static string FindRoot()
         {
@@ -47,11 +50,10 @@ namespace CMConfigure.Tests
             if (home != null && home.StartsWith("/tmp/cmconfigure-tests"))
                 Directory.Delete(home, true);
             int port = FreePort();
-            Process server = Process.Start(new ProcessStartInfo("python3",
-                $"\"{Root}/stubs/sqlserver/tds_server.py\" --port {port} --data \"{NewFolder()}\" --init \"{Root}/src/schema.sql\"")
-            { UseShellExecute = false, RedirectStandardOutput = true });
-            server.StandardOutput.ReadLine();
-            AppDomain.CurrentDomain.ProcessExit += (sender, e) => server.Kill();
+            sqlServer = Process.Start(new ProcessStartInfo("python3",
+                $"\"{Root}/stubs/sqlserver/tds_server.py\" --port {port} --data \"{NewFolder()}\" --init \"{Root}/src/schema.sql\" --stop-on-eof")
+            { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardInput = true });
+            sqlServer.StandardOutput.ReadLine();
             return port;
         }
 
