@@ -34,9 +34,10 @@ namespace TalveRa.CMConfigure
             foreach (var arg in args)
             {
                 // Split at the first colon only, so a value such as a path with a drive letter
-                // ("/L:C:\x.cfg") stays whole in parts[1]. A switch given without a colon leaves
-                // parts[1] absent.
+                // ("/L:C:\x.cfg") stays whole in parts[1]. A switch given without a colon gets an
+                // empty value, as it does with a colon and nothing after it.
                 string[] parts = arg.Split(new char[] { ':' }, 2);
+                if (parts.Length == 1) parts = new[] { parts[0], "" };
                 switch (parts[0].ToUpper())
                 {
                     case "/?":

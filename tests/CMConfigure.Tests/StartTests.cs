@@ -100,7 +100,8 @@ namespace CMConfigure.Tests
             TestSupport.SystemAndCompany(out _, out _);
             List<string> seen = new List<string>();
 
-            TestSupport.RunMain(new string[0], form =>
+            // A /D without a letter selects none, so the picker opens.
+            TestSupport.RunMain(new[] { "/D" }, form =>
             {
                 seen.Add(form.GetType().Name);
                 if (form is dlgPickCompany picker)
