@@ -299,9 +299,9 @@ namespace TalveRa.CMConfigure.Classes
             {
                 if (keyx != null)
                 {
-                    // The value must be stored as REG_BINARY for this cast to work. If the key is
-                    // missing, "" is returned.
-                    byte[] mybyte = (byte[])keyx.GetValue(itemName);
+                    // The value must be stored as REG_BINARY for this cast to work. If the key or
+                    // the value is missing, "" is returned.
+                    byte[] mybyte = (byte[])keyx.GetValue(itemName, new byte[0]);
                     itemValue = Encoding.ASCII.GetString(mybyte);
                     keyx.Close();
                 }

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Exponential.Shared.Utility;
+using Microsoft.Win32;
 using TalveRa.CMConfigure;
 using TalveRa.CMConfigure.Classes;
 using Xunit;
@@ -118,6 +119,9 @@ namespace CMConfigure.Tests
             string file = TestSupport.NewSettings();
             TestSupport.NewDatabase(out string database);
             string title = null;
+            // A registry entry for the system connection without its connection value counts as none.
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Exponential\TalveRa\2.0\Data Sources\TalveRa System Database"))
+                key.SetValue("DS Local Type", "0");
 
             TestSupport.RunMain(new[] { "/D:A" }, form =>
             {
