@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -437,12 +438,12 @@ namespace TalveRa.CMConfigure.Classes
             }
             else
             {
-                // When both uid and pwd are empty, fixed default credentials are put into the
-                // string. The caller's values are not changed.
+                // When both uid and pwd are empty, the default login from the program's settings
+                // (App.config) is put into the string. The caller's values are not changed.
                 if (uid == "" && pwd == "")
                 {
-                    uid = "cardman";
-                    pwd = "<password>";
+                    uid = ConfigurationManager.AppSettings["DefaultUserId"];
+                    pwd = ConfigurationManager.AppSettings["DefaultPassword"];
                 }
                 dsn += ";User Id=" + uid + ";Password=" + pwd;
             }
@@ -471,8 +472,8 @@ namespace TalveRa.CMConfigure.Classes
             {
                 if (uid == "" && pwd == "")
                 {
-                    uid = "cardman";
-                    pwd = "<password>";
+                    uid = ConfigurationManager.AppSettings["DefaultUserId"];
+                    pwd = ConfigurationManager.AppSettings["DefaultPassword"];
                 }
                 dsn += ";User Id=" + uid + ";Password=" + pwd;
             }
