@@ -669,8 +669,8 @@ namespace TalveRa.CMConfigure.Classes
 
         /// <summary>
         /// Machine-wide values are read first and per-user values second, so user settings override
-        /// machine settings. Each value is used only when its registry kind matches. If the machine
-        /// key is missing, the method returns before the user key is read.
+        /// machine settings. Each value is used only when its registry kind matches. A missing key
+        /// at either level is skipped.
         /// </summary>
         public static void loadProviders()
         {
@@ -680,12 +680,9 @@ namespace TalveRa.CMConfigure.Classes
                 {
                     using (RegistryKey theApp = theKey.OpenSubKey(@"SOFTWARE\Exponential"))
                     {
-                        if (theApp == null)
-                        {
-                            // The return here also skips the HKEY_CURRENT_USER check below.
-                            return;
-                        }
-                        foreach (string valueName in theApp.GetValueNames())
+                        // A missing machine key gives no values; the HKEY_CURRENT_USER check below
+                        // still runs.
+                        foreach (string valueName in theApp?.GetValueNames() ?? new string[0])
                         {
                             if (valueName == "Providers" && theApp.GetValueKind("Providers") == RegistryValueKind.MultiString)
                             {
