@@ -765,11 +765,14 @@ namespace TalveRa.CMConfigure.Classes
             RegistryKey theKey = Registry.CurrentUser.OpenSubKey("Software\\Exponential", true) ?? Registry.CurrentUser.CreateSubKey("Software\\Exponential", true);
             RegistryKey theApp = theKey.OpenSubKey("TalveRa", true) ?? theKey.CreateSubKey("TalveRa", true);
 
+            theKey.Close();
             theKey = theApp;
             theApp = theKey.OpenSubKey("2.0", true) ?? theKey.CreateSubKey("2.0", true);
 
+            theKey.Close();
             theKey = theApp;
             theApp = theKey.OpenSubKey("Data Sources", true) ?? theKey.CreateSubKey("Data Sources", true);
+            theKey.Close();
 
             XmlDocument appDoc = appSettings.AppDoc;
 
@@ -908,6 +911,7 @@ namespace TalveRa.CMConfigure.Classes
                     }
                 }
             }
+            theApp.Close();
         }
 
         /// <summary>
