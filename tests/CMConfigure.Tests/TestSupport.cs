@@ -104,10 +104,21 @@ namespace CMConfigure.Tests
         /// </summary>
         public static DialogResult Run(Form dialog, Action<Form> action)
         {
+            DropStaleQuit();
             dialog.Shown += (sender, e) => action(dialog);
             DialogResult result = dialog.ShowDialog();
             dialog.Dispose();
             return result;
+        }
+
+        /// <summary>
+        /// Mono's Application.Exit in a Program.Main run with no window open posts WM_QUIT to the
+        /// thread that first used Windows Forms; left there, it would end that thread's next modal
+        /// loop before the dialog is used. Taking the thread's pending messages drops it.
+        /// </summary>
+        private static void DropStaleQuit()
+        {
+            Application.DoEvents();
         }
 
         /// <summary>
@@ -121,6 +132,7 @@ namespace CMConfigure.Tests
                 if (Application.OpenForms.Count > 0)
                     onIdle(Application.OpenForms[Application.OpenForms.Count - 1]);
             };
+            DropStaleQuit();
             Application.Idle += idle;
             try
             {
